@@ -67,7 +67,7 @@ static async Task<ToolResult> SignatureEvidence(string? device,CancellationToken
 // The script returns nothing when no signed-driver row matches. It keeps DriverName and DriverPath
 // only when they are non-empty and Test-Path finds them, removes duplicates, and then emits path,
 // SHA-256, signature status and signer subject for each file.
-var script="$d=Get-CimInstance Win32_PnPSignedDriver|Where-Object{$_.DeviceID -eq '"+id+"'};if(!$d){return};$files=@($d.DriverName,$d.DriverPath)|Where-Object{$_ -and (Test-Path $_)}|Select-Object -Unique;foreach($f in $files){$h=Get-FileHash -Algorithm SHA256 -LiteralPath $f;$s=Get-AuthenticodeSignature -LiteralPath $f;[pscustomobject]@{Path=$f;SHA256=$h.Hash;Signature=$s.Status;Signer=$s.SignerCertificate.Subject}}|Format-List";
+var script="$d=Get-CimInstance Win32_PnPSignedDriver|Where-Object{$_.DeviceID -eq '"+id+"'};if(!$d){return};$files=@($d.DriverName,$d.DriverPath)|Where-Object{$_ -and (Test-Path $_)}|Select-Object -Unique;$(foreach($f in $files){$h=Get-FileHash -Algorithm SHA256 -LiteralPath $f;$s=Get-AuthenticodeSignature -LiteralPath $f;[pscustomobject]@{Path=$f;SHA256=$h.Hash;Signature=$s.Status;Signer=$s.SignerCertificate.Subject}})|Format-List";
 // Empty output covers both no matching device and no existing file, and both give the same failure
 // message.
 var output=await Command.Ps(script,ct);return string.IsNullOrWhiteSpace(output)?new ToolResult(false,"Windows exposed no directly hashable driver file for this device.",""):new ToolResult(true,"Driver-file signature evidence collected.",output.Trim());}
