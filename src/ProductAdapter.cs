@@ -14,8 +14,8 @@ using System; using System.Collections.Generic; using System.Diagnostics; using 
 /// </summary>
 public async Task<ScanSnapshot> ScanAsync(ForgeSettings settings,CancellationToken ct=default){var snapshot=new ScanSnapshot();try{
 // ConvertTo-Json -Compress emits an array for several rows but a bare object for one row; Parse
-// accepts both shapes.
-var driverCommand="Get-CimInstance Win32_PnPSignedDriver|Select-Object DeviceName,DeviceClass,Manufacturer,DriverProviderName,DriverVersion,DriverDate,InfName,IsSigned,Signer,DeviceID|ConvertTo-Json -Compress";
+// accepts both shapes. CIM gives DriverDate as a DateTime, so it is sent as yyyyMMdd text.
+var driverCommand="Get-CimInstance Win32_PnPSignedDriver|Select-Object DeviceName,DeviceClass,Manufacturer,DriverProviderName,DriverVersion,@{n='DriverDate';e={'{0:yyyyMMdd}' -f $_.DriverDate}},InfName,IsSigned,Signer,DeviceID|ConvertTo-Json -Compress";
 // Cancellation is checked per driver row here, but the later sections rely only on the token
 // passed to each command.
 foreach(var driver in Parse(await Command.Ps(driverCommand,ct))){ct.ThrowIfCancellationRequested();var device=S(driver,"DeviceName","Unnamed device");var signed=B(driver,"IsSigned");var inf=S(driver,"InfName","Unknown INF");var instance=S(driver,"DeviceID","");

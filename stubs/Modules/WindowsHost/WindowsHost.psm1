@@ -3,7 +3,8 @@
  Win32_PnPSignedDriver), Get-AuthenticodeSignature and Checkpoint-Computer. They read and change the
  machine folder that DRIVERFORGE_MACHINE names: machine.json holds SystemProtection, the CIM classes
  whose provider fails (FailingProviders) and the Devices in Win32_PnPEntity's names, each with its
- Driver in Win32_PnPSignedDriver's; DriverStore/ holds one folder a published oemN.inf package.
+ Driver in Win32_PnPSignedDriver's (ConvertFrom-Json reads an ISO DriverDate as the DateTime that CIM
+ gives); DriverStore/ holds one folder a published oemN.inf package.
  pnputil.exe reads and saves the machine through Read-Machine and Save-Machine.
 #>
 function Read-Machine { Get-Content -Raw (Join-Path $env:DRIVERFORGE_MACHINE machine.json) | ConvertFrom-Json }
