@@ -85,7 +85,7 @@ static async Task<ToolResult> CreateRestorePoint(CancellationToken ct){var resul
 /// Only INF names starting with "oem" (any case) are passed on; /uninstall also removes the driver
 /// from devices that use it.
 /// </summary>
-static async Task<ToolResult> Remove(string? inf,CancellationToken ct){if(string.IsNullOrWhiteSpace(inf)||!inf!.StartsWith("oem",StringComparison.OrdinalIgnoreCase))return new ToolResult(false,"Select a third-party OEM INF driver first.","");return await Command.Run("pnputil.exe","/delete-driver \""+inf+"\" /uninstall",ct);}
+static async Task<ToolResult> Remove(string? inf,CancellationToken ct){if(string.IsNullOrWhiteSpace(inf)||!inf.StartsWith("oem",StringComparison.OrdinalIgnoreCase))return new ToolResult(false,"Select a third-party OEM INF driver first.","");return await Command.Run("pnputil.exe","/delete-driver \""+inf+"\" /uninstall",ct);}
 /// <summary>
 /// Requires the folder to exist and to hold at least one INF somewhere below it. The wildcard is
 /// built from the full path so /subdirs searches from the configured root.
